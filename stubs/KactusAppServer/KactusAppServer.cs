@@ -66,6 +66,12 @@ namespace KactusAppServer
             }
         }
 
+        // The first column of the first row, null when there is none.
+        static object Value(string sql, params object[] parameters)
+        {
+            return Query(sql, parameters).Select(row => ((object[])row)[0]).FirstOrDefault();
+        }
+
         static object[] Columns(string table)
         {
             lock (Db)
@@ -139,14 +145,13 @@ namespace KactusAppServer
         public int GenerarRMT(object[] pDataIN)
         {
             Check();
-            object[] row = (object[])Query("insert into RMT (USUARIO, EMPRESA, DATOS) values (?, ?, ?); select last_insert_rowid()", usuario, empresa, string.Join("|", pDataIN))[0];
-            return Convert.ToInt32(row[0]);
+            return Convert.ToInt32(Value("insert into RMT (USUARIO, EMPRESA, DATOS) values (?, ?, ?); select last_insert_rowid()", usuario, empresa, string.Join("|", pDataIN)));
         }
 
         public void BuscarPathProgramaArreglo(object[] pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object[] pDataOUT)
         {
             Check();
-            pDataOUT = pArrPrograma.Select(code => Query("select RUTA from PROGRAMAS where CODIGO = ?", code).Select(row => ((object[])row)[0] + " " + pStParams).FirstOrDefault() ?? "").ToArray<object>();
+            pDataOUT = pArrPrograma.Select(code => Value("select RUTA from PROGRAMAS where CODIGO = ?", code) is object path ? path + " " + pStParams : "").ToArray<object>();
         }
 
         public object AS_GetProviderNames()
@@ -180,7 +185,7 @@ namespace KactusAppServer
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
             Check();
-            return Query((string)Data[0], Data.Skip(1).ToArray()).Select(row => ((object[])row)[0]).FirstOrDefault();
+            return Value((string)Data[0], Data.Skip(1).ToArray());
         }
 
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
@@ -189,7 +194,7 @@ namespace KactusAppServer
             lock (Db)
             {
                 Query(CommandText, Params as object[]);
-                OwnerData = Convert.ToInt32(((object[])Query("select changes()")[0])[0]);
+                OwnerData = Convert.ToInt32(Value("select changes()"));
             }
         }
 
