@@ -84,7 +84,7 @@ namespace KNmEmrecBD.Tests
         }
 
         [Fact]
-        public void ProgramLogin_refuses_a_wrong_password_and_calls_before_login_fail()
+        public void ProgramLogin_refuses_a_wrong_password_or_an_unreachable_server_and_calls_before_login_fail()
         {
             KNmEmrec kactus = new KNmEmrec();
             kactus.Set_Appserver("localhost", server.Port);
@@ -93,6 +93,9 @@ namespace KNmEmrecBD.Tests
             Assert.Empty((object[])user);
             Assert.Equal("Usuario o clave no válidos", error);
             Assert.Throws<COMException>(() => kactus.ProgramLogin(DBNull.Value, out user, out error));
+            kactus.Set_Appserver("localhost", "1");
+            Assert.Equal(1, kactus.ProgramLogin(new object[] { AppServer.User, AppServer.Password }, out user, out error));
+            Assert.NotEmpty(error);
         }
 
         [Fact]
