@@ -6,7 +6,7 @@ namespace KNmEmrecBD
     [Guid("23A700CB-953C-40C2-8408-4B622C02C984")]
     public interface IKNmEmrec
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 

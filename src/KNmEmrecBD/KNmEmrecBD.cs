@@ -85,7 +85,7 @@ namespace KNmEmrecBD {
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA, g_valueB;
+        private string g_host, g_port;
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -305,16 +305,16 @@ namespace KNmEmrecBD {
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            KactusDiscovery.ServiceWrapper<ServiceReference.IKNmEmrecWCF> client = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmEmrecWCF>(valueA, valueB);
+            g_host = host;
+            g_port = port;
+            KactusDiscovery.ServiceWrapper<ServiceReference.IKNmEmrecWCF> client = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmEmrecWCF>(host, port);
             com = client.Channel;
         }
 
