@@ -297,7 +297,7 @@ namespace KNmEmrecBD {
             }
         }
 
-        #region KNmEmrec_N4 Members
+        #region IKNmEmrec Members
 
         public KNmEmrec()
         {
