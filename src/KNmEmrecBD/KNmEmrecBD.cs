@@ -314,8 +314,7 @@ namespace KNmEmrecBD {
         {
             g_host = host;
             g_port = port;
-            KactusDiscovery.ServiceWrapper<ServiceReference.IKNmEmrecWCF> client = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmEmrecWCF>(host, port);
-            com = client.Channel;
+            com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmEmrecWCF>(host, port).Channel;
         }
 
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
@@ -323,8 +322,7 @@ namespace KNmEmrecBD {
             try
             {
                 g_data_in = p_data_in;
-                object[] pDataIN = (object[])p_data_in;
-                int liValor = com.ProgramLogin(pDataIN, out object[] pDataOUT, out p_txtError);
+                int liValor = com.ProgramLogin((object[])p_data_in, out object[] pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
                 return liValor;
             }
@@ -392,7 +390,7 @@ namespace KNmEmrecBD {
         {
             try
             {
-                return (com.BuscarFechaServidor());
+                return com.BuscarFechaServidor();
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -466,9 +464,7 @@ namespace KNmEmrecBD {
         {
             try
             {
-                object[] pDataArray = (object[])pDataIN;
-                int liValor = com.GenerarRMT(pDataArray);
-                return liValor;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -492,8 +488,7 @@ namespace KNmEmrecBD {
         {
             try
             {
-                object[] pDataArray = (object[])pDataIN;
-                com.AsignaEmpresa(pDataArray);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -517,8 +512,7 @@ namespace KNmEmrecBD {
         {
             try
             {
-                object[] pDataArray = (object[])pDataIN;
-                int lintvalor = com.EjecutarSQL(pDataArray, out object[] pDataOUTArray, out pStError);
+                int lintvalor = com.EjecutarSQL((object[])pDataIN, out object[] pDataOUTArray, out pStError);
                 pDataOUT = pDataOUTArray;
                 return lintvalor;
             }
@@ -529,16 +523,14 @@ namespace KNmEmrecBD {
             catch (System.ServiceModel.CommunicationException)
             {
                 InicializaServer();
-                object[] pDataArray = (object[])pDataIN;
-                int lintvalor = com.EjecutarSQL(pDataArray, out object[] pDataOUTArray, out pStError);
+                int lintvalor = com.EjecutarSQL((object[])pDataIN, out object[] pDataOUTArray, out pStError);
                 pDataOUT = pDataOUTArray;
                 return lintvalor;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] pDataArray = (object[])pDataIN;
-                int lintvalor = com.EjecutarSQL(pDataArray, out object[] pDataOUTArray, out pStError);
+                int lintvalor = com.EjecutarSQL((object[])pDataIN, out object[] pDataOUTArray, out pStError);
                 pDataOUT = pDataOUTArray;
                 return lintvalor;
             }
