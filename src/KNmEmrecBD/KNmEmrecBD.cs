@@ -127,7 +127,7 @@ namespace KNmEmrecBD {
                 Params = "";
 
             object[] paramarray;
-            if (Params is object[] && Params is DBNull == false)
+            if (Params is object[])
                 paramarray = (object[])Params;
             else
             {
